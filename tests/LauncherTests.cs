@@ -8,11 +8,11 @@ using Xunit;
 
 public class LauncherTests
 {
+    internal static readonly string Stubs = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "stubs"));
     [Fact] public void LinkStartsWorkerAndConnectsWithTicket() {
         string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()), ticket = String.Concat(Enumerable.Repeat("0f", 32)), log = Path.Combine(folder, "guest-client.log");
         Directory.CreateDirectory(folder); File.Copy(typeof(PortalLocale).Assembly.Location, Path.Combine(folder, "SelteBex-UI.exe"));
-        string stubs = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "stubs"));
-        Process.Start("cp", "-r \"" + stubs + "/runtime\" \"" + stubs + "/apps\" \"" + folder + "\"").WaitForExit();
+        Process.Start("cp", "-r \"" + Stubs + "/runtime\" \"" + Stubs + "/apps\" \"" + folder + "\"").WaitForExit();
         using (var launcher = Process.Start(new ProcessStartInfo("mono", "SelteBex-UI.exe seltebex://connect/" + ticket) { WorkingDirectory = folder, UseShellExecute = false })) {
             try { for (int i = 0; i < 100 && !(File.Exists(log) && File.ReadAllText(log).Contains("connect " + ticket)); i++) Thread.Sleep(200); Assert.Contains("connect " + ticket, File.Exists(log) ? File.ReadAllText(log) : ""); }
             finally { launcher.Kill(); }
