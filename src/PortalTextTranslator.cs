@@ -13,7 +13,7 @@ internal class PortalTextTranslator
     public string T(string text, int index) {
         if (index < 0 || String.IsNullOrEmpty(text)) return text;
         // A missing or empty translation keeps the Korean text.
-        string[] values; if (catalog.TryGetValue(text, out values)) return index < values.Length && values[index].Length > 0 ? values[index] : text;
+        string[] values; if (catalog.TryGetValue(text, out values)) return values[index].Length > 0 ? values[index] : text;
         // A message built from several catalog texts, one a line, is translated line by line.
         return text.Contains('\n') ? String.Join("\n", text.Split('\n').Select(line => T(line, index))) : text;
     }
