@@ -64,8 +64,9 @@ internal class SelteBexGuest : Form
             // discarded.
             worker.ErrorDataReceived += (s, e) => { };
             // Exited runs on a pool thread, so the error box and Close are marshalled to the UI
-            // thread. When the worker exits, the launcher exits too.
-            worker.Exited += (s, e) => { if (!IsDisposed) BeginInvoke(new Action(() => { if (failure != null) PortalLocale.Show(failure + "\n홈페이지에서 다시 연결해 주세요.", "quavito 빠른 접속"); Close(); })); };
+            // thread. When the worker exits, the launcher exits too. Exited can come before the
+            // last stdout lines are read; WaitForExit() waits for the end of the output first.
+            worker.Exited += (s, e) => { worker.WaitForExit(); if (!IsDisposed) BeginInvoke(new Action(() => { if (failure != null) PortalLocale.Show(failure + "\n홈페이지에서 다시 연결해 주세요.", "quavito 빠른 접속"); Close(); })); };
             // Reading starts right after Start, before the connect message is written, so no early
             // output is lost.
             worker.Start(); worker.BeginOutputReadLine(); worker.BeginErrorReadLine();
