@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
@@ -15,7 +14,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Text.RegularExpressions;
-using System.Web;
 using System.Web.Script.Serialization;
 
 internal class SelteBexGuest : Form
@@ -55,7 +53,7 @@ internal class SelteBexGuest : Form
     private void StartWorker() {
         try {
             string root = AppDomain.CurrentDomain.BaseDirectory;
-            worker = new Process { StartInfo = new ProcessStartInfo(Path.Combine(root, "runtime", "SelteBex-Runtime.exe"), '"' + Path.Combine(root, "apps", "guest", "client.cjs") + '"') { WorkingDirectory = root, UseShellExecute = false, CreateNoWindow = true, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, StandardOutputEncoding = System.Text.Encoding.UTF8 }, EnableRaisingEvents = true };
+            worker = new Process { StartInfo = new ProcessStartInfo(Path.Combine(root, "runtime", "SelteBex-Runtime.exe"), '"' + Path.Combine(root, "apps", "guest", "client.cjs") + '"') { WorkingDirectory = root, UseShellExecute = false, CreateNoWindow = true, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, StandardOutputEncoding = Encoding.UTF8 }, EnableRaisingEvents = true };
             // Each stdout line is expected to be a flat JSON object of strings. Only a "type" of
             // "error" is kept, and the last message wins. Lines that don't parse, or that lack a
             // key, are ignored.
